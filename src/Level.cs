@@ -7,21 +7,22 @@ public class Level
     public float Mass;
     public float Speed; 
     public int WordCount;
-    public float FirstTarget;
-    public float SecondTarget;
-    public float ThiredTarget;
-    public float ForthTarget;
+    public float WinCoin;
+    public float TweentySecBonus;
+    public float FourtySecBonus;
+    public float SixtySecBonus;
     public int Stars;
+    public object Token;
     public Level(int id, int penId,float mass,float speed,int wordCount,float firstTarget, float secondTarget, float thiredTarget, float forthTarget)
     {
         Id = id;
         Mass = mass;
         Speed = speed;
         WordCount = wordCount;
-        FirstTarget = firstTarget;
-        SecondTarget = secondTarget;
-        ThiredTarget = thiredTarget;
-        ForthTarget = forthTarget;
+        WinCoin = firstTarget;
+        TweentySecBonus = secondTarget;
+        FourtySecBonus = thiredTarget;
+        SixtySecBonus = forthTarget;
         PenId = penId;
     }
 }
