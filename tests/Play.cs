@@ -39,6 +39,7 @@ public static class Play
 	/// <summary>Clicks the middle of the first thing drawn with that style (and text).</summary>
 	public static void Click(string style, string text = null)
 	{
+		Engine.Step();
 		Drawn d = Find(style, text);
 		Assert.True(d != null, "nothing drawn with style " + style + " on " + Gui.CurrentScreen);
 		Engine.Click(d.Rect.x + d.Rect.width / 2, d.Rect.y + d.Rect.height / 2);
@@ -57,7 +58,7 @@ public static class Play
 	public static void Until(Func<bool> condition, float seconds = 30)
 	{
 		for (int i = 0; i < seconds / Time.fixedDeltaTime && !condition(); i++) Engine.Step();
-		Assert.True(condition(), "still on " + Gui.CurrentScreen);
+		Assert.True(condition(), "still on " + Gui.CurrentScreen + (Engine.Errors.Count > 0 ? ", after " + Engine.Errors[0] : ""));
 	}
 
 	/// <summary>From the home screen: the computer match at the selected pen and level, up to its first turn.</summary>
