@@ -7,7 +7,7 @@ public class GameModel : MonoBehaviour
 {
 	private static GameModel uniqueInstance;
 	// Strength of the computer's shot for each point of its pen's Speed.
-	public const float AIForcePerSpeed = 9f;
+	public const float AIForcePerSpeed = 18f;
 
 	public List<Player> Players = new List<Player>();
 	public List<Player> FailedPlayers = new List<Player>();

@@ -6,7 +6,7 @@ public class SwipeOverPen : MonoBehaviour
 	// A swipe shorter than this many pixels is a tap and shoots nothing.
 	public const float MinSwipeLength = 10;
 	// Impulse for each pixel of swipe and each point of the pen's Speed.
-	public const float ForcePerPixel = 0.02f;
+	public const float ForcePerPixel = 0.04f;
 
 	public bool EnableSwipeFunctionality;
 	private Vector3 swipeStart;

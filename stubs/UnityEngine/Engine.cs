@@ -13,7 +13,7 @@ namespace UnityEngine
 	public static class Engine
 	{
 		/// <summary>Below this speed a body stops.</summary>
-		public const float StopSpeed = 0.05f;
+		public const float StopSpeed = 0.3f;
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<Routine> routines = new List<Routine>();

@@ -8,7 +8,7 @@ namespace UnityPlayer
 	{
 		// The playing surface lies in the x-y plane around the origin.
 		public const float TableWidth = 24, TableHeight = 16;
-		public const float PenSize = 1.2f, PenDrag = 0.5f;
+		public const float PenSize = 1.2f, PenDrag = 1;
 		static readonly Vector3[] spawnPoints = { new Vector3(-5, 0, 0), new Vector3(5, 0, 0), new Vector3(0, 5, 0), new Vector3(0, -5, 0) };
 
 		static GameObject Make(string name, Vector3 position)
