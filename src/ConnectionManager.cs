@@ -136,6 +136,13 @@ public class ConnectionManager : MonoBehaviour
 
 	private void OnJoinError(BaseEvent evt)
 	{
+		// Only a refused login or lobby join keeps the player out; a game room join refused while in
+		// a room (the guest accepting play again is still in the host's room) leaves it where it is.
+		if (evt.Type == SFSEvent.ROOM_JOIN_ERROR && smartFox.JoinedRooms.Count > 0)
+		{
+			print("Room join refused: " + evt.Params["errorMessage"]);
+			return;
+		}
 		Show(ScreenList.UNABLE_TO_JOIN_LOBBY, (string)evt.Params["errorMessage"]);
 	}
 

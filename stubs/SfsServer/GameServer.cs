@@ -31,6 +31,7 @@ namespace SfsServer
         {
             public int Id, Max;
             public string Name;
+            public Client Creator; // null for the lobby
             public readonly List<Client> Users = new List<Client>();
         }
 
@@ -108,6 +109,7 @@ namespace SfsServer
             {
                 if (c.Zone != null) c.Zone.Users.Remove(c);
                 foreach (SRoom r in c.Rooms.ToArray()) Leave(c, r, false);
+                if (c.Zone != null && c.Zone.Rooms.RemoveAll(r => r.Creator == c && r.Users.Count == 0) > 0) SendRoomList(c.Zone);
                 clients.Remove(c);
             }
             Close(c);
@@ -155,7 +157,7 @@ namespace SfsServer
                     else if (max < 1) Send(c, "JOIN_ERROR", "The room '" + name + "' must allow at least one user");
                     else
                     {
-                        SRoom r = new SRoom { Id = ++nextRoomId, Name = name, Max = max };
+                        SRoom r = new SRoom { Id = ++nextRoomId, Name = name, Max = max, Creator = c };
                         c.Zone.Rooms.Add(r);
                         SendRoomList(c.Zone);
                         if (f[3] == "1") Join(c, r);
@@ -229,7 +231,8 @@ namespace SfsServer
             c.Rooms.Remove(r);
             if (tellLeaver) Send(c, "LEFT", Str(r.Id));
             foreach (Client u in r.Users) Send(u, "EXIT", Str(r.Id), Str(c.Id), c.Name);
-            if (r.Users.Count == 0 && r != c.Zone.Lobby)
+            // As SmartFox's default remove mode for a regular room: removed once empty and its creator gone.
+            if (r.Users.Count == 0 && r != c.Zone.Lobby && !c.Zone.Users.Contains(r.Creator))
             {
                 c.Zone.Rooms.Remove(r);
                 SendRoomList(c.Zone);

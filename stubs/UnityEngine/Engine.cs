@@ -64,6 +64,7 @@ namespace UnityEngine
 		public static void AddResource(string path, GameObject asset)
 		{
 			objects.Remove(asset);
+			foreach (Transform child in asset.transform.children) objects.Remove(child.gameObject);
 			Resources.assets[path] = asset;
 		}
 
