@@ -219,7 +219,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public const float fixedDeltaTime = 0.02f;
-		public static float deltaTime { get { return fixedDeltaTime; } }
 		public static float time { get { return Engine.FrameCount * fixedDeltaTime; } }
 	}
 
