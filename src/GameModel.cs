@@ -138,12 +138,12 @@ public class GameModel : MonoBehaviour
 			{
 				continue;
 			}
-			Vector3 position = GetPen(p).transform.position;
-			float distance = GameMath.GetDistance(from.x, from.y, position.x, position.y);
+			GameObject pen = GetPen(p);
+			float distance = GameMath.GetDistance(from.x, from.y, pen.transform.position.x, pen.transform.position.y);
 			if (distance < nearest)
 			{
 				nearest = distance;
-				target = GetPen(p);
+				target = pen;
 			}
 		}
 		if (target == null)

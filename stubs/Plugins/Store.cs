@@ -24,12 +24,8 @@ namespace com.soomla.unity
 	public class VirtualCurrencyPack
 	{
 		public string Name { get; private set; }
-		public int CurrencyAmount { get; private set; }
 		public MarketItem MarketItem { get; private set; }
-		public VirtualCurrencyPack(string name, int currencyAmount, MarketItem marketItem)
-		{
-			Name = name; CurrencyAmount = currencyAmount; MarketItem = marketItem;
-		}
+		public VirtualCurrencyPack(string name, MarketItem marketItem) { Name = name; MarketItem = marketItem; }
 	}
 
 	public static class StoreEvents
@@ -66,9 +62,9 @@ namespace com.soomla.unity.example
 		public VirtualCurrencyPack[] GetCurrencyPacks()
 		{
 			return new[] {
-				new VirtualCurrencyPack("1000 Coins", 1000, new MarketItem("coins_1000", 0.99)),
-				new VirtualCurrencyPack("5000 Coins", 5000, new MarketItem("coins_5000", 3.99)),
-				new VirtualCurrencyPack("20000 Coins", 20000, new MarketItem("coins_20000", 9.99)),
+				new VirtualCurrencyPack("1000 Coins", new MarketItem("coins_1000", 0.99)),
+				new VirtualCurrencyPack("5000 Coins", new MarketItem("coins_5000", 3.99)),
+				new VirtualCurrencyPack("20000 Coins", new MarketItem("coins_20000", 9.99)),
 			};
 		}
 	}

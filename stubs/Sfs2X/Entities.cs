@@ -24,7 +24,6 @@ namespace Sfs2X.Entities
         public SFSUser(int id, string name) { Id = id; Name = name; }
         public int Id { get; private set; }
         public string Name { get; internal set; }
-        public override string ToString() { return "[User: " + Name + ", Id: " + Id + "]"; }
     }
 
     public class SFSRoom : Room
@@ -35,7 +34,6 @@ namespace Sfs2X.Entities
         public string Name { get; internal set; }
         public int MaxUsers { get; internal set; }
         public List<User> UserList { get { return userList; } }
-        public override string ToString() { return "[Room: " + Name + ", Id: " + Id + "]"; }
     }
 }
 
@@ -50,15 +48,10 @@ namespace Sfs2X.Entities.Managers
     {
         internal readonly List<Room> Rooms = new List<Room>();
 
-        public bool ContainsRoom(object idOrName) { return Find(idOrName) != null; }
+        // The game names rooms by their names.
+        public bool ContainsRoom(object idOrName) { return Find((string)idOrName) != null; }
 
-        internal Room Find(object idOrName)
-        {
-            foreach (Room r in Rooms)
-                if ((idOrName is string && r.Name == (string)idOrName) || (idOrName is int && r.Id == (int)idOrName))
-                    return r;
-            return null;
-        }
+        internal Room Find(string name) { return Rooms.Find(r => r.Name == name); }
     }
 }
 
@@ -76,7 +69,7 @@ namespace Sfs2X.Entities.Data
 
         public SFSObject() { }
 
-        public void PutUtfStringArray(string key, string[] val) { data[key] = val == null ? null : (string[])val.Clone(); }
+        public void PutUtfStringArray(string key, string[] val) { data[key] = (string[])val.Clone(); }
 
         public string[] GetUtfStringArray(string key)
         {
@@ -84,14 +77,14 @@ namespace Sfs2X.Entities.Data
             return data.TryGetValue(key, out val) ? val : null;
         }
 
-        // Wire form: key, element count (-1 for null), elements..., repeated per key.
+        // Wire form: key, element count, elements..., repeated per key.
         internal void Encode(List<string> fields)
         {
             foreach (KeyValuePair<string, string[]> kv in data)
             {
                 fields.Add(kv.Key);
-                fields.Add(Protocol.Str(kv.Value == null ? -1 : kv.Value.Length));
-                if (kv.Value != null) fields.AddRange(kv.Value);
+                fields.Add(Protocol.Str(kv.Value.Length));
+                fields.AddRange(kv.Value);
             }
         }
 
@@ -104,12 +97,8 @@ namespace Sfs2X.Entities.Data
                 string key = fields[i];
                 int count = Protocol.Int(fields[i + 1]);
                 i += 2;
-                string[] val = null;
-                if (count >= 0)
-                {
-                    val = new string[count];
-                    for (int j = 0; j < count && i < fields.Length; j++) val[j] = fields[i++];
-                }
+                string[] val = new string[count];
+                for (int j = 0; j < count && i < fields.Length; j++) val[j] = fields[i++];
                 obj.data[key] = val;
             }
             return obj;

@@ -1,6 +1,5 @@
 // Stand-in for the SmartFox 2X client API (Sfs2X.Requests): requests the SmartFox object can Send.
 // Each request turns itself into one protocol line (see Protocol.cs).
-using System;
 using System.Collections.Generic;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
@@ -27,14 +26,10 @@ namespace Sfs2X.Requests
 
     public class JoinRoomRequest : BaseRequest
     {
-        readonly object idOrName;
-        public JoinRoomRequest(object idOrName) { this.idOrName = idOrName; }
-        internal override string[] Fields()
-        {
-            if (idOrName is Room) return new[] { "JOIN", "i", Protocol.Str(((Room)idOrName).Id) };
-            if (idOrName is string || idOrName == null) return new[] { "JOIN", "n", (string)idOrName };
-            return new[] { "JOIN", "i", Protocol.Str(Convert.ToInt32(idOrName)) };
-        }
+        // The game joins rooms by their names.
+        readonly string name;
+        public JoinRoomRequest(object idOrName) { name = (string)idOrName; }
+        internal override string[] Fields() { return new[] { "JOIN", name }; }
     }
 
     public class LeaveRoomRequest : BaseRequest

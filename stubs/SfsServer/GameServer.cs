@@ -134,17 +134,12 @@ namespace SfsServer
         void Handle(Client c, string[] f)
         {
             if (f[0] == "LOGIN") { Login(c, f[1], f[3]); return; }
-            if (c.Zone == null)
-            {
-                if (f[0] == "JOIN" || f[0] == "CREATE") Send(c, "JOIN_ERROR", "You are not logged in");
-                return;
-            }
             switch (f[0])
             {
-                case "JOIN": // JOIN i|n idOrName
+                case "JOIN": // JOIN name
                 {
-                    SRoom r = f[1] == "i" ? c.Zone.Rooms.Find(x => x.Id == Protocol.Int(f[2])) : c.Zone.Rooms.Find(x => x.Name == f[2]);
-                    if (r == null) Send(c, "JOIN_ERROR", "The room '" + f[2] + "' does not exist");
+                    SRoom r = c.Zone.Rooms.Find(x => x.Name == f[1]);
+                    if (r == null) Send(c, "JOIN_ERROR", "The room '" + f[1] + "' does not exist");
                     else Join(c, r);
                     break;
                 }
@@ -152,9 +147,7 @@ namespace SfsServer
                 {
                     string name = f[1];
                     int max = Protocol.Int(f[2]);
-                    if (string.IsNullOrWhiteSpace(name)) Send(c, "JOIN_ERROR", "The room name must not be empty");
-                    else if (c.Zone.Rooms.Exists(x => x.Name == name)) Send(c, "JOIN_ERROR", "A room named '" + name + "' already exists");
-                    else if (max < 1) Send(c, "JOIN_ERROR", "The room '" + name + "' must allow at least one user");
+                    if (c.Zone.Rooms.Exists(x => x.Name == name)) Send(c, "JOIN_ERROR", "A room named '" + name + "' already exists");
                     else
                     {
                         SRoom r = new SRoom { Id = ++nextRoomId, Name = name, Max = max, Creator = c };
@@ -191,9 +184,7 @@ namespace SfsServer
 
         void Login(Client c, string name, string zoneName)
         {
-            if (c.Zone != null) { Send(c, "LOGIN_ERROR", "Already logged in as '" + c.Name + "'"); return; }
             if (string.IsNullOrWhiteSpace(name)) { Send(c, "LOGIN_ERROR", "The user name must not be empty"); return; }
-            if (string.IsNullOrWhiteSpace(zoneName)) { Send(c, "LOGIN_ERROR", "The zone name must not be empty"); return; }
             Zone z;
             if (!zones.TryGetValue(zoneName, out z))
             {

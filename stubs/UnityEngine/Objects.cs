@@ -162,7 +162,7 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public enum ForceMode { Force, Impulse }
+	public enum ForceMode { Impulse }
 
 	public class Rigidbody : Component
 	{
@@ -176,10 +176,10 @@ namespace UnityEngine
 			get { return kinematic; }
 			set { kinematic = value; if (value) velocity = Vector3.zero; }
 		}
+		/// <summary>An impulse: the velocity changes at once by force / mass.</summary>
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
-			if (kinematic) return;
-			velocity += force / mass * (mode == ForceMode.Impulse ? 1 : Time.fixedDeltaTime);
+			if (!kinematic) velocity += force / mass;
 		}
 	}
 
