@@ -471,9 +471,8 @@ public class GUIScript : MonoBehaviour {
 				PlayButtonSound();
 				if (CheckCurrentBalance (LevelManager.getInstance ().CurrentCoin)) {
 					if(DelegateForAppPurchase()){
-						// This assigns the whole purchased string to a single id instead of adding
-						// to it, and since the unlock loop skips index 0, the new pen is not
-						// unlocked by that loop.
+						// The setter appends this id to the stored ones, after the leading entry
+						// that the unlock loops skip, so the new pen is unlocked there.
 						LevelManager.getInstance ().PurchagedPens = PenInCart.Id.ToString ();
 						LevelManager.getInstance ().CurrentCoin -= PenInCart.Price;
 						CurrentScreen = ScreenList.HC_PENSELECTION;
@@ -1083,6 +1082,7 @@ public class GUIScript : MonoBehaviour {
 						PlayButtonSound();
 						CurrentScreen = ScreenList.GAME_SCREEN;
 						StartCoroutine (ShowProgressBarAndInitGame (GameModel.getInstance().Players));
+						isCoinWin = true;
 					}
 				} 
 				}

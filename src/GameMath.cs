@@ -48,9 +48,11 @@ public class GameMath : MonoBehaviour {
 		float y = (pre * (y3 - y4) - (y1 - y2) * post) / d;
 		Vector2 point = new Vector2(x, y);
 		
-		// Check if the x coordinate is within both lines
+		// Check if the x and y coordinates are within both lines
 		if ( x < Mathf.Min(x1, x2) || x > Mathf.Max(x1, x2)) return Vector2.zero;
 		if ( x < Mathf.Min(x3, x4) || x > Mathf.Max(x3, x4)) return Vector2.zero;
+		if ( y < Mathf.Min(y1, y2) || y > Mathf.Max(y1, y2)) return Vector2.zero;
+		if ( y < Mathf.Min(y3, y4) || y > Mathf.Max(y3, y4)) return Vector2.zero;
 		
 		// Return the point of intersection
 		return point;

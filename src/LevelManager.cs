@@ -17,13 +17,13 @@ public class LevelManager : MonoBehaviour
 		if (!uniqueInstance)
 		{
 			uniqueInstance = (LevelManager)FindObjectOfType(typeof(LevelManager));
-			DontDestroyOnLoad(uniqueInstance);
 			if (!uniqueInstance)
 			{
 				var container = new GameObject();
 				container.name = "MyClassContainer";
 				uniqueInstance = container.AddComponent(typeof(LevelManager)) as LevelManager;
 			}
+			DontDestroyOnLoad(uniqueInstance);
 		}
 		return uniqueInstance;
 	}
@@ -44,9 +44,10 @@ public class LevelManager : MonoBehaviour
 				if (File.Exists(Application.persistentDataPath + "/Pens.dat"))
 				{
 					BinaryFormatter bf = new BinaryFormatter();
-					FileStream file = File.Open(Application.persistentDataPath + "/Pens.dat", FileMode.Open);
-					m_PenList = (List<Pen>)bf.Deserialize(file);
-					file.Close();
+					using (FileStream file = File.Open(Application.persistentDataPath + "/Pens.dat", FileMode.Open))
+					{
+						m_PenList = (List<Pen>)bf.Deserialize(file);
+					}
 				}
 				else
 				{
@@ -69,9 +70,10 @@ public class LevelManager : MonoBehaviour
 				if (File.Exists(Application.persistentDataPath + "/Levels.dat"))
 				{
 					BinaryFormatter bf = new BinaryFormatter();
-					FileStream file = File.Open(Application.persistentDataPath + "/Levels.dat", FileMode.Open);
-					m_LevelList = (List<Level>)bf.Deserialize(file);
-					file.Close();
+					using (FileStream file = File.Open(Application.persistentDataPath + "/Levels.dat", FileMode.Open))
+					{
+						m_LevelList = (List<Level>)bf.Deserialize(file);
+					}
 				}
 				else
 				{
@@ -239,12 +241,6 @@ public class LevelManager : MonoBehaviour
 		{
 			m_UserLevel = value;
 			PlayerPrefs.SetInt("HighestLevel", value);
-			if (value == 6)
-			{
-				m_UserLevel = 1;
-				PlayerPrefs.SetInt("HighestLevel", 1);
-			}
-
 		}
 	}
 	private string numberOfPurchasedPen = string.Empty;

@@ -153,7 +153,7 @@ public class UpdateFrame : MonoBehaviour {
                 }
             }
         }
-        float maxX = 0, maxY = 0;
+        float maxX = -2000000, maxY = -2000000;
         float minX = 2000000, minY = 2000000;
         foreach (Player currentPlayer in GameModel.getInstance().Players)
         {

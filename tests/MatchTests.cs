@@ -43,6 +43,7 @@ public class MatchTests
 		}
 		Engine.Step();
 		Assert.NotNull(Play.Find("YouWinText", "You have completed the level"));
+		Assert.Equal(3 * (500 + 300), Play.Levels.CurrentCoin);
 		Assert.Equal(2, Play.Levels.HighestLevel);
 		Play.Click("NextLevel");
 		Assert.Equal(2, Play.Model.Players.Find(p => p.PlayerType == PlayerTypes.CPU).PlayerPen.LevelId);
@@ -85,6 +86,19 @@ public class MatchTests
 		Assert.True((shot.x * aim.x + shot.y * aim.y) / (shot.magnitude * aim.magnitude) > 0.999f);
 		Play.Until(() => Play.Model.CurrentPlayer.PlayerType == PlayerTypes.LOCALPLAYER, 20);
 		Assert.NotEqual(you, Play.PenAt(0));
+	}
+
+	[Fact]
+	public void CameraCentresOnThePensInPlayWhereverTheyLie()
+	{
+		Play.Start();
+		Play.StartComputerMatch();
+		GameObject.Find("0").transform.position = new Vector3(-8, -4, 0);
+		GameObject.Find("1").transform.position = new Vector3(-2, -6, 0);
+		Engine.Step();
+		Vector3 camera = GameObject.Find("Main Camera").transform.position;
+		Assert.Equal(-5, camera.x, 3);
+		Assert.Equal(-5, camera.y, 3);
 	}
 
 	[Fact]

@@ -35,12 +35,12 @@ public class LevelManagerTests
 		Play.Start();
 		Assert.Equal(1, Play.Levels.HighestLevel);
 		Assert.Equal("0", Play.Levels.PurchagedPens);
-		Play.Levels.HighestLevel = 3;
+		Play.Levels.HighestLevel = 6;
 		Play.Levels.PurchagedPens = "3";
 		Play.Levels.PurchagedPens = "5";
 		Play.Levels.CurrentCoin = 250;
 		Play.Restart();
-		Assert.Equal(3, Play.Levels.HighestLevel);
+		Assert.Equal(6, Play.Levels.HighestLevel);
 		Assert.Equal("0,3,5", Play.Levels.PurchagedPens);
 		Assert.Equal(250, Play.Levels.CurrentCoin);
 	}
@@ -67,6 +67,7 @@ public class GameMathTests
 		Assert.Equal(new Vector2(1, 1), GameMath.intersection(0, 0, 2, 2, 0, 2, 2, 0));
 		Assert.Equal(Vector2.zero, GameMath.intersection(0, 0, 1, 1, 3, 0, 4, -1));
 		Assert.Equal(Vector2.zero, GameMath.intersection(0, 0, 2, 0, 0, 1, 2, 1));
+		Assert.Equal(Vector2.zero, GameMath.intersection(1, 0, 1, 1, 0, 5, 2, 5));
 	}
 
 	[Fact]
