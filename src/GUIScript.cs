@@ -73,7 +73,6 @@ public class GUIScript : MonoBehaviour {
 		scale.x = Screen.width/originalWidth;
 		scale.y = Screen.height/originalHeight;
 		scale.z = 1.0f;
-		Matrix4x4 svMat = GUI.matrix;
 		GUI.matrix = Matrix4x4.TRS (Vector3.zero, Quaternion.identity, scale);
 	}
 
@@ -221,8 +220,6 @@ public class GUIScript : MonoBehaviour {
 			float NavButtonWidth = 99f;
 		
 			//Showing the pen list that can be purchased
-			List<Player> TempPlayerList= new List<Player>();
-
 			int count = 0;
 			 	foreach (Pen eachPen in LevelManager.getInstance().PenList) {
 					
