@@ -243,35 +243,35 @@ public class LevelManager : MonoBehaviour
 			PlayerPrefs.SetInt("HighestLevel", value);
 		}
 	}
-	private string numberOfPurchasedPen = string.Empty;
+	private string purchasedPens = string.Empty;
 	public string PurchagedPens
 	{
 		get
 		{
-			if (numberOfPurchasedPen == string.Empty)
+			if (purchasedPens == string.Empty)
 			{
 				if (PlayerPrefs.GetString("Purchased_Pen") == string.Empty)
 				{
 					PlayerPrefs.SetString("Purchased_Pen", "0");
-					numberOfPurchasedPen = "0";
-					return numberOfPurchasedPen;
+					purchasedPens = "0";
+					return purchasedPens;
 				}
 				else
 				{
-					numberOfPurchasedPen = PlayerPrefs.GetString("Purchased_Pen");
-					return numberOfPurchasedPen;
+					purchasedPens = PlayerPrefs.GetString("Purchased_Pen");
+					return purchasedPens;
 				}
 			}
 			else
 			{
-				return numberOfPurchasedPen;
+				return purchasedPens;
 			}
 
 		}
 		set
 		{
-			numberOfPurchasedPen = PlayerPrefs.GetString("Purchased_Pen") + "," + value;
-			PlayerPrefs.SetString("Purchased_Pen", numberOfPurchasedPen);
+			purchasedPens = PlayerPrefs.GetString("Purchased_Pen") + "," + value;
+			PlayerPrefs.SetString("Purchased_Pen", purchasedPens);
 		}
 	}
 	public float CurrentCoin

@@ -187,8 +187,8 @@ public class UpdateFrame : MonoBehaviour {
             this.gameObject.transform.position = new Vector3(pos.x, pos.y, this.gameObject.transform.position.z);
         }
 	}
-    Vector2 GetMidPoint(float _X, float _Y, float x, float y)
+    Vector2 GetMidPoint(float x1, float y1, float x2, float y2)
     {
-        return new Vector2((_X + x) / 2, (_Y + y) / 2);
+        return new Vector2((x1 + x2) / 2, (y1 + y2) / 2);
     }
 }
